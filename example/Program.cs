@@ -27,7 +27,7 @@ public static class Program
 	public static void Build(string prefs)
 	{
 		Engine.Clear();
-		PlayerPrefs.path = prefs;
+		PlayerPrefs.Load(prefs);
 		Input.mousePosition = new Vector3(-1000, -1000, 0);
 		messages = new Dictionary<GameObject, string>();
 		GameObject uiObject = new GameObject("User Interface");

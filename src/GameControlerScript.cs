@@ -124,6 +124,7 @@ public class GameControlerScript : MonoBehaviour {
 			PlayerPrefs.SetInt("range" + structure.Key, tower.GetRange());
 			PlayerPrefs.SetInt("speed" + structure.Key, tower.GetSpeed());
 		}
+		PlayerPrefs.Save();
 	}
 	
 	public void SetNewStructure(int slot, GameObject structure)

@@ -247,23 +247,23 @@ namespace UnityEngine
 	{
 	}
 
-	/// <summary>Kept in one text file, a line a key, at path.</summary>
+	/// <summary>Kept in one text file, a line a key; Load points them at the file and reads it.</summary>
 	public static class PlayerPrefs
 	{
-		public static string path = "PlayerPrefs.txt";
+		private static string path;
+		private static Dictionary<string, int> keys;
 
-		private static Dictionary<string, int> Read() => File.Exists(path) ? File.ReadAllLines(path).Select(l => l.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1])) : new Dictionary<string, int>();
-
-		public static bool HasKey(string key) => Read().ContainsKey(key);
-		public static int GetInt(string key, int defaultValue) => Read().TryGetValue(key, out int value) ? value : defaultValue;
-		public static void DeleteAll() { File.Delete(path); }
-
-		public static void SetInt(string key, int value)
+		public static void Load(string file)
 		{
-			Dictionary<string, int> keys = Read();
-			keys[key] = value;
-			File.WriteAllLines(path, keys.Select(k => k.Key + "=" + k.Value));
+			path = file;
+			keys = File.Exists(file) ? File.ReadAllLines(file).Select(l => l.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1])) : new Dictionary<string, int>();
 		}
+
+		public static bool HasKey(string key) => keys.ContainsKey(key);
+		public static int GetInt(string key, int defaultValue) => keys.TryGetValue(key, out int value) ? value : defaultValue;
+		public static void SetInt(string key, int value) { keys[key] = value; }
+		public static void DeleteAll() { keys.Clear(); }
+		public static void Save() { File.WriteAllLines(path, keys.Select(k => k.Key + "=" + k.Value)); }
 	}
 
 	/// <summary>

@@ -210,6 +210,18 @@ public class GameTests
 		Assert.Null(Tower("0"));
 		Assert.Equal("0", Text("Resources"));
 	}
+
+	[Fact]
+	public void LevelsStopAtNineAndTheMenuShowsMax()
+	{
+		Do("press Button Build", "click 15 0", "press Button Build");
+		TowerScript tower = Tower("1");
+		for (int i = 0; i < 10; i++) tower.UpgradePower();
+		Do("click 15 0");
+		Assert.Equal(9, tower.GetPower());
+		Assert.Equal("Power Level: \n     MAX", Text("Power"));
+		Assert.False(Find("Button Power Upgrade").active);
+	}
 }
 
 /// <summary>The towers' rules that the jobs rest on.</summary>
@@ -224,20 +236,5 @@ public class TowerRuleTests
 		Assert.Equal(new[] { 4, 50, 8, 60 }, new[] { arrow.GetDamageValue(1), arrow.GetDamageValue(10), cannon.GetDamageValue(1), cannon.GetDamageValue(10) });
 		Assert.Equal(new[] { 20f, 23f, 50f, 15f, 35f }, new[] { arrow.GetRangeValue(1), arrow.GetRangeValue(2), arrow.GetRangeValue(10), cannon.GetRangeValue(1), cannon.GetRangeValue(10) });
 		Assert.Equal(new[] { 1.5f, 0.7f, 2.0f, 1.0f }, new[] { arrow.GetSpeedValue(1), arrow.GetSpeedValue(10), cannon.GetSpeedValue(1), cannon.GetSpeedValue(10) });
-	}
-
-	[Fact]
-	public void LevelsStopAtNineAndTheMenuShowsMax()
-	{
-		Program.Build(Path.Combine(Path.GetTempPath(), "tower-tests-rules.txt"));
-		Program.Do("press Button Build");
-		Program.Do("click 15 0");
-		Program.Do("press Button Build");
-		TowerScript tower = Engine.objects.Select(o => o.GetComponent<TowerScript>()).First(t => t && t.GetPlane());
-		for (int i = 0; i < 10; i++) tower.UpgradePower();
-		Program.Do("click 15 0");
-		Assert.Equal(9, tower.GetPower());
-		Assert.Equal("Power Level: \n     MAX", Engine.objects.First(o => o.name == "Power").GetComponent<UILabel>().text);
-		Assert.False(Engine.objects.First(o => o.name == "Button Power Upgrade").active);
 	}
 }
