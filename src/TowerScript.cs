@@ -54,7 +54,7 @@ public abstract class TowerScript : MonoBehaviour {
 			if (Time.time >= nextMoveTime && turretBall)
 			{
 				Quaternion targetRotation = Quaternion.LookRotation(myTarget.transform.position - turretBall.position);
-				turretBall.rotation = Quaternion.Slerp(turretBall.rotation, targetRotation, Time.time * turnSpeed);
+				turretBall.rotation = Quaternion.Slerp(turretBall.rotation, targetRotation, Time.deltaTime * turnSpeed);
 			}
 			// A tower only fires while it has a target; the first shot waits half a reload after
 			// the enemy enters range.

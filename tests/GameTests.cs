@@ -173,6 +173,13 @@ public class GameTests
 		TowerScript tower = Tower("1");
 		Vector3 aim = tower.myTarget.transform.position - tower.turretBall.position;
 		Assert.InRange(Vector3.Distance(tower.turretBall.rotation.forward, aim), 0, 2);
+		// A frame of half the turn's length turns the turret half way, however long the game has run.
+		tower.turretBall.rotation = Quaternion.LookRotation(new Vector3(aim.x + 20, aim.y, aim.z));
+		Time.deltaTime = 0.01f;
+		Engine.Step();
+		Time.deltaTime = 0.02f;
+		aim = tower.myTarget.transform.position - tower.turretBall.position;
+		Assert.InRange(Vector3.Distance(tower.turretBall.rotation.forward, aim), 9, 11);
 		Do("wait 30");
 		int score = int.Parse(Text("Score"));
 		Assert.True(score > 0);
