@@ -6,7 +6,7 @@ using UnityEngine;
 public class TowerType0Script : TowerScript {
 	
 	private int type = 0;
-	private string name = "Arrow\n Tower";
+	private string towerName = "Arrow\n Tower";
 	
 	private int projSpeed = 80;
 	
@@ -58,7 +58,7 @@ public class TowerType0Script : TowerScript {
 	
 	public override string GetName()
 	{
-		return name;
+		return towerName;
 	}
 	
 	public override int GetProjectileSpeed()

@@ -6,7 +6,7 @@ using UnityEngine;
 public class TowerType1Script : TowerScript {
 	
 	private int type = 1;
-	private string name = "Cannon\n Tower";
+	private string towerName = "Cannon\n Tower";
 	
 	private int projSpeed = 100;
 	
@@ -55,7 +55,7 @@ public class TowerType1Script : TowerScript {
 	
 	public override string GetName()
 	{
-		return name;
+		return towerName;
 	}
 	
 	public override int GetProjectileSpeed()
