@@ -53,10 +53,10 @@ public class UserInterfaceScript : MonoBehaviour {
 	private GameControlerScript gameAccess;
 	
 	/// <summary>
-	/// bntHover is true while the pointer is over a UI button, so clicks on the menu are not also
+	/// btnHover is true while the pointer is over a UI button, so clicks on the menu are not also
 	/// treated as clicks in the world.
 	/// </summary>
-	private bool bntHover;
+	private bool btnHover;
 	/// <summary>
 	/// FBDialogActive blocks the menu actions while a social dialog is open; disableFBDialog clears
 	/// it.
@@ -73,7 +73,7 @@ public class UserInterfaceScript : MonoBehaviour {
 		buildPanelTweener.Play(false);
 		buildPanelArrowTweener.Play(false);
 		buildPanelOpen = false;
-		bntHover = false;
+		btnHover = false;
 		FBDialogActive = false;
 		for (int i = 0; i < buildButtonLabel.Length; i++)
 		{
@@ -93,7 +93,7 @@ public class UserInterfaceScript : MonoBehaviour {
 		RaycastHit hit;
 		
 		//PLACEMENT PANEL IS OPEN THIS IS FOR PLACEMENT OF STRUCTURES AND UI NOTIFICATION FOR OPEN SPOTS
-		if (buildPanelOpen && !bntHover)
+		if (buildPanelOpen && !btnHover)
 		{
 			if (Physics.Raycast(ray,out hit,1000.0f, placementLayerMask))
 			{
@@ -146,7 +146,7 @@ public class UserInterfaceScript : MonoBehaviour {
 				gameAccess.SaveGame(false);
 			}
 		}
-		else if (Input.GetMouseButtonDown(0) && !bntHover && Physics.Raycast(ray,out hit,1000.0f, buildingsLayerMask))
+		else if (Input.GetMouseButtonDown(0) && !btnHover && Physics.Raycast(ray,out hit,1000.0f, buildingsLayerMask))
 		{
 			GameObject found = hit.collider.gameObject;
 			EnableStructureMenu(found.transform.parent.gameObject);
@@ -197,39 +197,39 @@ public class UserInterfaceScript : MonoBehaviour {
 	/// Selectable buttons are shown green, with the chosen build index highlighted; the label index
 	/// is checked because a button set may have fewer labels than buttons.
 	/// </summary>
-	private void enableButton(int index, GameObject[] bnt, UISlicedSprite[] bntBG, UILabel[] bntLabel, bool selectable)
+	private void enableButton(int index, GameObject[] btn, UISlicedSprite[] btnBG, UILabel[] btnLabel, bool selectable)
 	{
 		if (selectable)
 		{
-			bntLabel[index].color = Color.green;
+			btnLabel[index].color = Color.green;
 			if (structureIndex != index)
 			{
-				bntBG[index].color = offColor;
+				btnBG[index].color = offColor;
 			}
 			else
 			{
-				bntBG[index].color = onColor;
+				btnBG[index].color = onColor;
 			}
 		}
 		else
 		{
-			if (index < bntLabel.Length)
+			if (index < btnLabel.Length)
 			{
-				bntLabel[index].color = new Color(0.55f,0.56f,0.94f);
+				btnLabel[index].color = new Color(0.55f,0.56f,0.94f);
 			}
-			bntBG[index].color = new Color(1.0f,1.0f,1.0f, 1.0f);
+			btnBG[index].color = new Color(1.0f,1.0f,1.0f, 1.0f);
 		}
-		bnt[index].collider.enabled = true;
+		btn[index].collider.enabled = true;
 	}
 	
-	private void disableButton(int index, GameObject[] bnt, UISlicedSprite[] bntBG, UILabel[] bntLabel)
+	private void disableButton(int index, GameObject[] btn, UISlicedSprite[] btnBG, UILabel[] btnLabel)
 	{
-		if (index < bntLabel.Length)
+		if (index < btnLabel.Length)
 		{
-			bntLabel[index].color = new Color(1.0f,0,0,0.5f);
+			btnLabel[index].color = new Color(1.0f,0,0,0.5f);
 		}
-		bntBG[index].color = new Color(0.5f,0.5f,0.5f,0.5f);
-		bnt[index].collider.enabled = false;
+		btnBG[index].color = new Color(0.5f,0.5f,0.5f,0.5f);
+		btn[index].collider.enabled = false;
 	}
 	
 	private void SetBuildChoice(GameObject btnObj)
@@ -315,7 +315,7 @@ public class UserInterfaceScript : MonoBehaviour {
 	{
 		if (settingsMenu.active == true)
 		{
-			bntHover = false;
+			btnHover = false;
 			settingsMenu.SetActive(false);
 		}
 	}
@@ -330,7 +330,7 @@ public class UserInterfaceScript : MonoBehaviour {
 	{
 		if (structureMenu.active == true)
 		{
-			bntHover = false;
+			btnHover = false;
 			DisableSelectedPlane();
 			structureMenu.SetActive(false);
 		}
@@ -545,7 +545,7 @@ public class UserInterfaceScript : MonoBehaviour {
 	
 	public void ButtonHover(bool on)
 	{
-		bntHover = on;
+		btnHover = on;
 	}
 	public void disableFBDialog()
 	{
