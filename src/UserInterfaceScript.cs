@@ -217,7 +217,7 @@ public class UserInterfaceScript : MonoBehaviour {
 			{
 				btnLabel[index].color = new Color(0.55f,0.56f,0.94f);
 			}
-			btnBG[index].color = new Color(1.0f,1.0f,1.0f, 1.0f);
+			btnBG[index].color = offColor;
 		}
 		btn[index].collider.enabled = true;
 	}
