@@ -77,7 +77,7 @@ public class UserInterfaceScript : MonoBehaviour {
 		FBDialogActive = false;
 		for (int i = 0; i < buildButtonLabel.Length; i++)
 		{
-			buildButtonLabel[i].text = string.Empty + gameAccess.GetStructurePrices(i);
+			buildButtonLabel[i].text = "" + gameAccess.GetStructurePrices(i);
 		}
 		DisableStructureMenu();
 		DisableSettingsMenu();
@@ -494,9 +494,9 @@ public class UserInterfaceScript : MonoBehaviour {
 	public void UpdateGUI()
 	{
 		levelText.text = "Level " + gameAccess.GetCurrentLevel();
-		livesText.text = string.Empty + gameAccess.GetLives();
-		scoreText.text = string.Empty + gameAccess.GetScore();
-		resourcesText.text = string.Empty + gameAccess.GetResources();
+		livesText.text = "" + gameAccess.GetLives();
+		scoreText.text = "" + gameAccess.GetScore();
+		resourcesText.text = "" + gameAccess.GetResources();
 		for (int i = 0; i < structures.Length; i++)
 		{
 			if (gameAccess.CanBuyStructure(i))
