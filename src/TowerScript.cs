@@ -221,7 +221,7 @@ public abstract class TowerScript : MonoBehaviour {
 		{
 			if (muzzeEffect)
 			{
-				Instantiate(muzzeEffect, new Vector3(muzzle.parent.position.x, muzzle.parent.position.y, muzzle.parent.position.z), muzzle.rotation);
+				Instantiate(muzzeEffect, muzzle.parent.position, muzzle.rotation);
 			}
 			GameObject proj = (GameObject)Instantiate(myProjectile, muzzle.position, muzzle.rotation);
 			proj.GetComponent<Tower1ProjectileScript>().initialSetup(gameObject, myTarget, rangeRadius, GetDamageValue(power), GetProjectileSpeed());
