@@ -101,7 +101,7 @@ public class UserInterfaceScript : MonoBehaviour {
 				// the hover material would be saved as its original.
 				if (lastHitObj)
 				{
-					lastHitObj.collider.gameObject.renderer.material = originalMat;
+					lastHitObj.renderer.material = originalMat;
 					if (lastTowerHUDObj)
 					{
 						Destroy(lastTowerHUDObj);
@@ -169,7 +169,7 @@ public class UserInterfaceScript : MonoBehaviour {
 				}
 				if (lastHitObj)
 				{
-					lastHitObj.collider.gameObject.renderer.material = originalMat;
+					lastHitObj.renderer.material = originalMat;
 				}
 				buildPanelTweener.Play(false);
 				buildPanelArrowTweener.Play(false);
